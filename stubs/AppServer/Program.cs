@@ -171,8 +171,9 @@ namespace AppServer
         public object AS_GetProviderNames()
         {
             Log("AS_GetProviderNames");
+            // the contract gives this operation no known types, so the names travel as one text
             lock (providers)
-                return providers.Keys.OrderBy(name => name).ToArray<object>();
+                return string.Join(",", providers.Keys.OrderBy(name => name));
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)

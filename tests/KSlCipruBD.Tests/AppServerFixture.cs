@@ -1,19 +1,22 @@
 #region Namespaces
 
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 #endregion
 
 namespace KSlCipruBD.Tests
 {
-    // runs the application server stand-in on a free loopback port
+    // runs the application server stand-in on a free loopback port and keeps what it prints
     public sealed class AppServerFixture : IDisposable
     {
         private Process server;
+        private readonly List<string> lines = new List<string>();
 
         public string Port { get; }
 
@@ -35,7 +38,15 @@ namespace KSlCipruBD.Tests
                 RedirectStandardOutput = true
             });
             // the stand-in prints its first line once it listens
-            server.StandardOutput.ReadLine();
+            var output = server.StandardOutput;
+            lines.Add(output.ReadLine());
+            new Thread(() =>
+            {
+                string line;
+                while ((line = output.ReadLine()) != null)
+                    lock (lines)
+                        lines.Add(line);
+            }) { IsBackground = true }.Start();
         }
 
         public void Restart()
@@ -44,15 +55,32 @@ namespace KSlCipruBD.Tests
             Start();
         }
 
-        // creates KSlCipru as the COM client does, connected and logged in
-        public KSlCipru Connect()
+        // creates KSlCipru as the COM client does and points it at the stand-in
+        public KSlCipru Open()
         {
             var cipru = new KSlCipru();
             cipru.Set_Appserver("127.0.0.1", Port);
+            return cipru;
+        }
+
+        // the same, logged in
+        public KSlCipru Connect()
+        {
+            var cipru = Open();
             object dataOut;
             string error;
             Assert.Equal(0, cipru.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
             return cipru;
+        }
+
+        // whether the stand-in printed the line, waiting a few seconds for it
+        public bool Printed(string line)
+        {
+            for (var i = 0; i < 50; i++, Thread.Sleep(100))
+                lock (lines)
+                    if (lines.Contains(line))
+                        return true;
+            return false;
         }
 
         public void Dispose()
