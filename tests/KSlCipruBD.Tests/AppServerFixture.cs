@@ -39,7 +39,7 @@ namespace KSlCipruBD.Tests
             });
             // the stand-in prints its first line once it listens
             var output = server.StandardOutput;
-            lines.Add(output.ReadLine());
+            output.ReadLine();
             new Thread(() =>
             {
                 string line;
