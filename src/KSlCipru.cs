@@ -60,8 +60,8 @@ namespace KSlCipruBD
         #region IAppServer
 
         /// <summary>
-        /// Retried once after a reconnect and new login; an exception on the retry reaches the COM
-        /// client without being wrapped.
+        /// Retried once after a dropped connection, with a reconnect and new login; an exception on
+        /// the retry reaches the COM client without being wrapped.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -81,10 +81,10 @@ namespace KSlCipruBD
                 InicializaServer();
                 result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
             }
-            catch (TimeoutException)
+            catch (TimeoutException timeout)
             {
-                InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                // Not retried: the server may still have applied the delta.
+                throw new COMException(timeout.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -483,8 +483,8 @@ namespace KSlCipruBD
             int result;
             try
             {
-                // Retried once after a reconnect on a dropped connection or a timeout; a failure
-                // on the retry escapes unwrapped.
+                // Retried once after a reconnect on a dropped connection; a failure on the retry
+                // escapes unwrapped.
                 result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
             }
             catch (FaultException fault)
@@ -496,10 +496,10 @@ namespace KSlCipruBD
                 InicializaServer();
                 result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
             }
-            catch (TimeoutException)
+            catch (TimeoutException timeout)
             {
-                InicializaServer();
-                result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                // Not retried: the server may still have run the statement.
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -543,8 +543,10 @@ namespace KSlCipruBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one; the values are kept so
-            // InicializaServer can rebuild it.
+            // Aborts the previous channel, which may have faulted, before replacing it; the values
+            // are kept so InicializaServer can rebuild it.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IAppServerWcfContract>(valueA, valueB).Channel;
         }
 

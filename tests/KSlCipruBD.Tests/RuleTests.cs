@@ -30,23 +30,28 @@ namespace KSlCipruBD.Tests
         }
 
         // Mono fails the first call over a dropped connection with a TimeoutException, so each
-        // client below makes its first call after the restart.
+        // client below makes its first call after the restart; the writes report the timeout
+        // rather than being sent again, since a timed-out write may have been applied.
         [Fact]
         public void After_a_restart_only_the_retried_calls_log_in_again()
         {
             var getRecords = server.Connect();
             var ejecutarSQL = server.Connect();
+            var applyUpdates = server.Connect();
             var generic = server.Connect();
             var login = server.Connect();
             var refused = server.Connect();
             object dataOut, owner = null, parameters = DBNull.Value;
             string error;
-            int recsOut;
+            int errorCount, recsOut;
             refused.ProgramLogin(new object[] { "ana", "" }, out dataOut, out error);
             server.Restart();
 
             Assert.Empty((object[])getRecords.AS_GetRecords("Vacio", -1, out recsOut, 0, "", ref parameters, ref owner));
-            Assert.Equal(0, ejecutarSQL.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.Equal("System.TimeoutException  " + Inactivity,
+                Assert.Throws<COMException>(() => ejecutarSQL.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+            Assert.Equal("System.TimeoutException" + Inactivity,
+                Assert.Throws<COMException>(() => applyUpdates.AS_ApplyUpdates("Vacio", new object[] { "fila" }, -1, out errorCount, ref owner)).Message);
             Assert.Equal("System.TimeoutException" + Inactivity,
                 Assert.Throws<COMException>(() => generic.Generic(new object[] { "a" }, out dataOut)).Message);
             Assert.Equal(0, login.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
