@@ -19,7 +19,7 @@ namespace KSlCipruBD
         #region Members
 
         // channel to the remote service
-        private IAppServerWcfContract com;
+        private IAppServerWcfContract service;
 
         // last login data, kept to log in again after a reconnection
         private object g_data_in;
@@ -70,7 +70,7 @@ namespace KSlCipruBD
             {
                 // FaultException derives from CommunicationException, so its catch must stay first
                 // or server faults would trigger a reconnect instead of being reported.
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
             }
             catch (FaultException fault)
             {
@@ -79,7 +79,7 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
             }
             catch (TimeoutException timeout)
             {
@@ -115,7 +115,7 @@ namespace KSlCipruBD
             object result;
             try
             {
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
+                result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
             }
             catch (FaultException fault)
             {
@@ -124,12 +124,12 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
+                result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
+                result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
             }
             catch (Exception ex)
             {
@@ -151,7 +151,7 @@ namespace KSlCipruBD
             {
                 // Only dropped connections are retried here; a timeout is reported to the client
                 // with the inactivity message.
-                return com.AS_DataRequest(ProviderName, dataArray);
+                return service.AS_DataRequest(ProviderName, dataArray);
             }
             catch (FaultException fault)
             {
@@ -160,7 +160,7 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, dataArray);
+                return service.AS_DataRequest(ProviderName, dataArray);
             }
             catch (TimeoutException timeout)
             {
@@ -178,7 +178,7 @@ namespace KSlCipruBD
             {
                 // Same retry rule as AS_DataRequest: one reconnect on a dropped connection, none
                 // on a timeout.
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (FaultException fault)
             {
@@ -187,7 +187,7 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (TimeoutException timeout)
             {
@@ -204,7 +204,7 @@ namespace KSlCipruBD
             try
             {
                 // Same retry rule as AS_DataRequest.
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException fault)
             {
@@ -213,7 +213,7 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException timeout)
             {
@@ -230,7 +230,7 @@ namespace KSlCipruBD
             try
             {
                 // Same retry rule as AS_DataRequest.
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException fault)
             {
@@ -239,7 +239,7 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException timeout)
             {
@@ -257,7 +257,7 @@ namespace KSlCipruBD
             {
                 // Never retried: a dropped connection is reported with its own message and no
                 // reconnect happens.
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                service.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException fault)
             {
@@ -295,7 +295,7 @@ namespace KSlCipruBD
                 object[] dataOut;
                 // A non-array input fails this cast inside the try and is reported only by its
                 // message, without the type name.
-                var result = com.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
+                var result = service.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
                 p_data_out = dataOut;
                 return result;
             }
@@ -329,7 +329,7 @@ namespace KSlCipruBD
             try
             {
                 object[] dataOut;
-                var result = com.Generic(dataIn, out dataOut);
+                var result = service.Generic(dataIn, out dataOut);
                 pDataOUT = dataOut;
                 return result;
             }
@@ -357,7 +357,7 @@ namespace KSlCipruBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return service.BuscarFechaServidor();
             }
             catch (FaultException fault)
             {
@@ -383,7 +383,7 @@ namespace KSlCipruBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                service.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException fault)
             {
@@ -408,7 +408,7 @@ namespace KSlCipruBD
             try
             {
                 object[] dataOut;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                service.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
                 pDataOUT = dataOut;
             }
             catch (FaultException fault)
@@ -433,7 +433,7 @@ namespace KSlCipruBD
         {
             try
             {
-                return com.GenerarRMT((object[])pDataIN);
+                return service.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -457,7 +457,7 @@ namespace KSlCipruBD
         {
             try
             {
-                com.AsignaEmpresa((object[])pDataIN);
+                service.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -485,7 +485,7 @@ namespace KSlCipruBD
             {
                 // Retried once after a reconnect on a dropped connection; a failure on the retry
                 // escapes unwrapped.
-                result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                result = service.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
             }
             catch (FaultException fault)
             {
@@ -494,7 +494,7 @@ namespace KSlCipruBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                result = service.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
             }
             catch (TimeoutException timeout)
             {
@@ -517,7 +517,7 @@ namespace KSlCipruBD
             try
             {
                 object[] dataOut;
-                var result = com.EnviarCorreo((object[])pDataIn, out dataOut, out pStError);
+                var result = service.EnviarCorreo((object[])pDataIn, out dataOut, out pStError);
                 pDataOut = dataOut;
                 return result;
             }
@@ -545,9 +545,9 @@ namespace KSlCipruBD
             g_valueB = valueB;
             // Aborts the previous channel, which may have faulted, before replacing it; the values
             // are kept so InicializaServer can rebuild it.
-            if (com != null)
-                ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IAppServerWcfContract>(valueA, valueB).Channel;
+            if (service != null)
+                ((IClientChannel)service).Abort();
+            service = new KactusDiscovery.ServiceWrapper<IAppServerWcfContract>(valueA, valueB).Channel;
         }
 
         #endregion
@@ -567,12 +567,12 @@ namespace KSlCipruBD
 
         public void Dispose()
         {
-            if (com == null)
+            if (service == null)
                 return;
 
             // Assumes the channel also implements IClientChannel, as channels from a WCF channel
             // factory do.
-            var channel = (IClientChannel)com;
+            var channel = (IClientChannel)service;
             if (channel.State == CommunicationState.Faulted)
             {
                 // Close on a faulted channel throws, so it is aborted instead.
