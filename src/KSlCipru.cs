@@ -41,7 +41,7 @@ namespace KSlCipruBD
         /// Appended to the exception type name on timeouts and on dropped connections that are not
         /// retried, so the client shows this text instead of the underlying error.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string inactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #endregion
 
@@ -84,7 +84,7 @@ namespace KSlCipruBD
             catch (TimeoutException timeout)
             {
                 // Not retried: the server may still have applied the delta.
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -164,7 +164,7 @@ namespace KSlCipruBD
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -191,7 +191,7 @@ namespace KSlCipruBD
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -217,7 +217,7 @@ namespace KSlCipruBD
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -243,7 +243,7 @@ namespace KSlCipruBD
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -269,7 +269,7 @@ namespace KSlCipruBD
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -341,11 +341,11 @@ namespace KSlCipruBD
             {
                 // Not retried; a dropped connection is reported to the client as an inactivity
                 // timeout.
-                throw new COMException(communication.GetType().FullName + Message);
+                throw new COMException(communication.GetType().FullName + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -367,11 +367,11 @@ namespace KSlCipruBD
             {
                 // None of the calls below reconnect; connection and timeout failures alike come
                 // back with the inactivity message.
-                throw new COMException(communication.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -391,11 +391,11 @@ namespace KSlCipruBD
             }
             catch (CommunicationException communication)
             {
-                throw new COMException(communication.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -417,11 +417,11 @@ namespace KSlCipruBD
             }
             catch (CommunicationException communication)
             {
-                throw new COMException(communication.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -441,11 +441,11 @@ namespace KSlCipruBD
             }
             catch (CommunicationException communication)
             {
-                throw new COMException(communication.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -465,11 +465,11 @@ namespace KSlCipruBD
             }
             catch (CommunicationException communication)
             {
-                throw new COMException(communication.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -499,7 +499,7 @@ namespace KSlCipruBD
             catch (TimeoutException timeout)
             {
                 // Not retried: the server may still have run the statement.
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
@@ -527,11 +527,11 @@ namespace KSlCipruBD
             }
             catch (CommunicationException communication)
             {
-                throw new COMException(communication.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + inactivityMessage);
             }
             catch (TimeoutException timeout)
             {
-                throw new COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + inactivityMessage);
             }
             catch (Exception ex)
             {
