@@ -15,7 +15,8 @@ namespace KSlCipruBD
     public interface IKSlCipru
     {
         /// <summary>
-        /// Has to be called before any other member, since it creates the channel to the server.
+        /// Has to be called before any other member, since it creates the channel to the server at
+        /// host valueA and port valueB; the names stay as COM clients know them.
         /// </summary>
         void Set_Appserver(string valueA, string valueB);
 

@@ -34,8 +34,8 @@ namespace KSlCipruBD
         private string g_Txterror;
 
         // last values used to locate the server
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Appended to the exception type name on timeouts and on dropped connections that are not
@@ -541,8 +541,8 @@ namespace KSlCipruBD
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             // Aborts the previous channel, which may have faulted, before replacing it; the values
             // are kept so InicializaServer can rebuild it.
             if (service != null)
@@ -558,7 +558,7 @@ namespace KSlCipruBD
         private void InicializaServer()
         {
             // Builds a new channel because a WCF channel that has faulted cannot be reused.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Only a return of 1 is treated as failure; a 0 from a connection error inside
             // ProgramLogin is not, so the caller goes ahead with the retry.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)

@@ -12,13 +12,12 @@ namespace KactusDiscovery
         #region Constructors
 
         /// <summary>
-        /// valueA is the server's host name and valueB its port; the service is found at
-        /// net.tcp://valueA:valueB/ followed by the name of T.
+        /// The service is found at net.tcp://host:port/ followed by the name of T.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
